@@ -1,10 +1,8 @@
 #region Using directives
 
 using GlanceWinPRT;
-using Microsoft.Devices;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using Microsoft.Phone.Tasks;
 using Microsoft.Xna.Framework.GamerServices;
 using Nokia.DeviceToolkit.WinPRT;
 using Nokia.StandbySettings.Controls;
@@ -19,7 +17,6 @@ using System.Collections.Generic;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Linq.Expressions;
-using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;

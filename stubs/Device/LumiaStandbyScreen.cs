@@ -83,15 +83,13 @@ namespace LumiaStandbyScreen {
         public string BackgroundPath { get; set; }
         public bool DetailedStatusSet { get; set; }
         /// <summary>
-        /// One entry per quick status slot; true where an app is set.
+        /// One entry per quick status slot; true where an app is set. Empty until read.
         /// </summary>
-        public bool[] QuickStatusSet { get; set; }
+        public bool[] QuickStatusSet { get; set; } = new bool[0];
 
         public LockScreenSettings Copy() {
             LockScreenSettings copy = (LockScreenSettings)MemberwiseClone();
-            if (QuickStatusSet != null) {
-                copy.QuickStatusSet = (bool[])QuickStatusSet.Clone();
-            }
+            copy.QuickStatusSet = (bool[])QuickStatusSet.Clone();
             return copy;
         }
     }

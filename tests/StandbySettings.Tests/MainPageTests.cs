@@ -255,7 +255,7 @@ namespace StandbySettings.Tests {
             Assert.False(Visible("GlanceScrollViewer"));
             Guide.AnswerMessageBox(0);
             Assert.True(DeviceToolkitClient.RebootRequested);
-            Assert.IsType<RebootPage>(App.RootFrame.Content);
+            Assert.Equal(AppResources.NwwpDisplaytouchsettingRestartingText, ((TextBlock)((RebootPage)App.RootFrame.Content).FindName("RestartingText")).Text);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 // Stand-in for the phone runtime's XAML reader; no part of the app.
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -26,7 +27,7 @@ namespace System.Windows {
         }
 
         internal static void Load(FrameworkElement root, XElement element) {
-            root.NameScope = new Collections.Generic.Dictionary<string, object>();
+            root.NameScope = new Dictionary<string, object>();
             Apply(root, root, element);
         }
 

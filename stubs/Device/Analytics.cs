@@ -96,12 +96,35 @@ namespace Nokia.Analytics {
         public AnalyticsLogging Logging { get; } = new AnalyticsLogging();
 
         /// <summary>
-        /// Hands a new handle to the proxy and raises its notification before returning.
+        /// While true, requested handles wait until DeliverHandles(), as they would for a slow
+        /// server. Only a test's own call sets it.
+        /// </summary>
+        public static bool HoldHandles;
+
+        private static readonly List<AnalyticsHandleAsyncProxy> _waiting = new List<AnalyticsHandleAsyncProxy>();
+
+        /// <summary>
+        /// Hands a new handle to the proxy and raises its notification before returning, unless
+        /// HoldHandles keeps it waiting.
         /// </summary>
         public static void BeginGetInstanceAsync(string appKey, string appName, string appVersion, AnalyticsHandleAsyncProxy proxy) {
-            AnalyticsHandle handle = new AnalyticsHandle();
-            proxy.Handle = handle;
-            proxy.RaiseHandleConstructionNotification(handle);
+            _waiting.Add(proxy);
+            if (!HoldHandles) {
+                DeliverHandles();
+            }
+        }
+
+        /// <summary>
+        /// Hands each waiting proxy its new handle, in the order they were requested.
+        /// </summary>
+        public static void DeliverHandles() {
+            List<AnalyticsHandleAsyncProxy> waiting = new List<AnalyticsHandleAsyncProxy>(_waiting);
+            _waiting.Clear();
+            foreach (AnalyticsHandleAsyncProxy proxy in waiting) {
+                AnalyticsHandle handle = new AnalyticsHandle();
+                proxy.Handle = handle;
+                proxy.RaiseHandleConstructionNotification(handle);
+            }
         }
 
         public static void Activate(string screen) {

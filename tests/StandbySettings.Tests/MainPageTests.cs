@@ -39,6 +39,7 @@ namespace StandbySettings.Tests {
             ServiceUpdater.Reset();
             RegistryUtils.RegistryUtils.Values.Clear();
             AnalyticsHandle.Records.Clear();
+            AnalyticsHandle.HoldHandles = false;
             Launcher.LaunchedUris.Clear();
             DeviceToolkitClient.RebootRequested = false;
             PowerManager.PowerSavingMode = PowerSavingMode.Off;
@@ -305,6 +306,14 @@ namespace StandbySettings.Tests {
             App.RootFrame.Reactivate();
 
             Assert.Equal(new[] { "Deactivate", "Activate", "Activate" }, AnalyticsHandle.Records.Select(record => record.Kind));
+
+            // Resumed before the server answered: the first session still starts.
+            AnalyticsHandle.HoldHandles = true;
+            Open();
+            PhoneApplicationService.Current.RaiseDeactivated();
+            App.RootFrame.Reactivate();
+            AnalyticsHandle.DeliverHandles();
+            Assert.Contains(AnalyticsHandle.Records, record => record.Kind == "Start");
         }
 
         [Fact]

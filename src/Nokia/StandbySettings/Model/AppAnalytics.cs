@@ -60,17 +60,19 @@ namespace Nokia.StandbySettings.Model {
 
         public void Start() {
             Logging.LogInfo("AppAnalytics.Start(): Starting analytics.");
-            _analyticsProxy = new AnalyticsHandleAsyncProxy();
+            AnalyticsHandleAsyncProxy analyticsProxy = new AnalyticsHandleAsyncProxy();
+            _analyticsProxy = analyticsProxy;
             // Subscribed before the handle is requested, so the notification cannot be missed.
             // Consent and configuration are set before the session starts, and the session takes
-            // the screen name current at callback time.
-            _analyticsProxy.HandleConstructionNotification += (args) => {
-                _analyticsProxy.Handle.PrivacyInfo.ApplicationSpecificConsent = AnalyticsConsentStatus.Allow;
-                _analyticsProxy.Handle.Configuration.MinimumBundleSize = 5;
-                _analyticsProxy.Handle.Configuration.ApplicationLanguage = "en";
-                _analyticsProxy.Start(_currentScreen, null);
+            // the screen name current at callback time. The callback uses its own proxy, which
+            // Activate may have replaced in the field by then.
+            analyticsProxy.HandleConstructionNotification += (args) => {
+                analyticsProxy.Handle.PrivacyInfo.ApplicationSpecificConsent = AnalyticsConsentStatus.Allow;
+                analyticsProxy.Handle.Configuration.MinimumBundleSize = 5;
+                analyticsProxy.Handle.Configuration.ApplicationLanguage = "en";
+                analyticsProxy.Start(_currentScreen, null);
             };
-            AnalyticsHandle.BeginGetInstanceAsync(NAC_KEY, APPLICATION_NAME, APPLICATION_VERSION, _analyticsProxy);
+            AnalyticsHandle.BeginGetInstanceAsync(NAC_KEY, APPLICATION_NAME, APPLICATION_VERSION, analyticsProxy);
         }
 
         public void Deactivate() {
@@ -85,14 +87,15 @@ namespace Nokia.StandbySettings.Model {
             AnalyticsHandle.Activate(_currentScreen);
             // Replaces the proxy; until the new handle arrives, LogHandle returns null and reports
             // are dropped.
-            _analyticsProxy = new AnalyticsHandleAsyncProxy();
-            _analyticsProxy.HandleConstructionNotification += (args) => {
-                _analyticsProxy.Handle.PrivacyInfo.ApplicationSpecificConsent = AnalyticsConsentStatus.Allow;
-                _analyticsProxy.Handle.Configuration.MinimumBundleSize = 5;
-                _analyticsProxy.Handle.Configuration.ApplicationLanguage = "en";
+            AnalyticsHandleAsyncProxy analyticsProxy = new AnalyticsHandleAsyncProxy();
+            _analyticsProxy = analyticsProxy;
+            analyticsProxy.HandleConstructionNotification += (args) => {
+                analyticsProxy.Handle.PrivacyInfo.ApplicationSpecificConsent = AnalyticsConsentStatus.Allow;
+                analyticsProxy.Handle.Configuration.MinimumBundleSize = 5;
+                analyticsProxy.Handle.Configuration.ApplicationLanguage = "en";
                 AnalyticsHandle.Activate(_currentScreen);
             };
-            AnalyticsHandle.BeginGetInstanceAsync(NAC_KEY, APPLICATION_NAME, APPLICATION_VERSION, _analyticsProxy);
+            AnalyticsHandle.BeginGetInstanceAsync(NAC_KEY, APPLICATION_NAME, APPLICATION_VERSION, analyticsProxy);
         }
 
         public void Stop() {

@@ -112,11 +112,15 @@ namespace StandbySettings.Tests {
             Open();
             Assert.False(Visible("GlanceScrollViewer"));
             Assert.Null(App.StandbyScreenApi);
+            App.RootFrame.GoBack();
+            Assert.Equal("Stop AppClosingScreen", AnalyticsHandle.Records.Last().ToString());
 
             StandbyScreenDevice.Available = true;
             StandbyScreenDevice.ReadResult = StandbyScreenReturnCode.Failure;
+            StandbyScreenDevice.Features = StandbyScreenDevice.Features.Where(feature => feature != APIFeature.LockScreenSettings).ToArray();
             Open();
             Assert.False(Visible("GlanceScrollViewer"));
+            Assert.Empty(StandbyScreenDevice.Writes);
         }
 
         [Fact]
@@ -360,8 +364,10 @@ namespace StandbySettings.Tests {
             Assert.Equal(new[] { "Off", "SetTimeRed", "SetTimeGreen", "SetTimeBlue" }, Picker("NightModeSelector").Items.Cast<MultiValueItem>().Select(item => item.Name));
 
             StandbyScreenDevice.Features = StandbyScreenDevice.Features.Where(feature => feature != APIFeature.NightModeColors).ToArray();
+            Settings.NightMode = NightMode.On;
             Open();
-            Assert.Equal("Off", ((MultiValueItem)Picker("NightModeSelector").Items.Single()).Name);
+            Assert.Equal(new[] { "Off", "SetTime" }, Picker("NightModeSelector").Items.Cast<MultiValueItem>().Select(item => item.Name));
+            Assert.Equal("SetTime", ((MultiValueItem)Picker("NightModeSelector").SelectedItem).Name);
         }
 
         [Fact]

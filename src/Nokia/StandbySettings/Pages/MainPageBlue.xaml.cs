@@ -181,7 +181,7 @@ namespace Nokia.StandbySettings.Pages
         private bool _isInitialized = false;
 
         /// <summary>
-        /// Stays false if the API could not be created or if reading its settings threw. While it
+        /// Stays false if the API could not be created or if reading its settings failed. While it
         /// is false, no controls are initialized.
         /// </summary>
         private bool _initSucceeded = false;
@@ -196,7 +196,8 @@ namespace Nokia.StandbySettings.Pages
 
         /// <summary>
         /// The picker values for night mode. Off means disabled. Red, Green and Blue also set a
-        /// colour, and Hide switches the screen off. Scheduled is never added to the picker.
+        /// colour, and Hide switches the screen off. Scheduled is the one item beside Off where the
+        /// service has no colours.
         /// </summary>
         private enum AppNightMode { Off, Scheduled, ScheduledRed, ScheduledGreen, ScheduledBlue, ScheduledHide };
         /// <summary>
@@ -551,11 +552,11 @@ namespace Nokia.StandbySettings.Pages
                     Logging.LogError("MainPage.OnNavigatedTo(): retrieving Glance settings failed", ex);
                 }
 
-                // A non-success return code disables the controls, but unlike an exception it does
-                // not clear _initSucceeded. Initialization continues with whatever the object
-                // holds.
+                // A non-success return code, like an exception, disables the controls and clears
+                // _initSucceeded, so nothing is written from an object that was not read.
                 if (retCode != LumiaStandbyScreen.StandbyScreenReturnCode.Success)
                 {
+                    _initSucceeded = false;
                     Logging.LogError("MainPage.OnNavigatedTo(): retrieving Glance settings failed, disabling controls. Return code:" + retCode);
 
                     DisableControls();
@@ -645,6 +646,7 @@ namespace Nokia.StandbySettings.Pages
 
                     if (retCode != LumiaStandbyScreen.StandbyScreenReturnCode.Success)
                     {
+                        _initSucceeded = false;
                         Logging.LogError("MainPage.OnNavigatedTo(): retrieving Lock screen settings failed, disabling controls. Return code:" + retCode);
 
                         DisableControls();
@@ -700,9 +702,9 @@ namespace Nokia.StandbySettings.Pages
                 StandbyScreenModeList.GetChanges("{0}_{1}", changes);
                 NightModeSelector.GetChanges("{0}_{1}", changes);
 
-                // Photo settings are reported only where that feature exists; otherwise the
-                // controls were never initialized.
-                if (App.StandbyScreenApi.IsFeatureSupported(LumiaStandbyScreen.APIFeature.PhotoBackgroundDelayedSetting))
+                // Photo settings are reported only where the service and that feature exist;
+                // otherwise the controls were never initialized.
+                if (App.StandbyScreenApi != null && App.StandbyScreenApi.IsFeatureSupported(LumiaStandbyScreen.APIFeature.PhotoBackgroundDelayedSetting))
                 {
                     BackgroundImageConversionOptionsList.GetChanges("{0}_{1}", changes);
                     if (OptionBackgroundPhoto.IsChecked != _initialBackgroundPhotoMode)
@@ -876,7 +878,8 @@ namespace Nokia.StandbySettings.Pages
 
         /// <summary>
         /// Off is always the first item. The colour and hide items are added only when the service
-        /// supports them, so the item count and positions vary by device.
+        /// supports them, and Scheduled only when it has no colours, so the item count and
+        /// positions vary by device.
         /// </summary>
         private void InitializeNightModeControl()
         {
@@ -897,6 +900,10 @@ namespace Nokia.StandbySettings.Pages
                 {
                     NightModeSelector.Items.Add(new MultiValueItem("SetHide", AppResources.NwwpDisplaytouchsettingsHideGlanceScreenText, (int)AppNightMode.ScheduledHide, AppResources.NLGlance30NightmodeHideFooterTXT)); 
                 }
+            }
+            else
+            {
+                NightModeSelector.Items.Add(new MultiValueItem("SetTime", AppResources.NLGlance30OnButttonText, (int)AppNightMode.Scheduled, ""));
             }
         }
 
@@ -1048,7 +1055,8 @@ namespace Nokia.StandbySettings.Pages
 
                 WallpaperEmptyLink.Inlines.Clear();
                 WallpaperEmptyLink.Inlines.Add(AppResources.NLGlance30SelectCaptionLinkTXT);
-                // This runs on every visit, so the handler is attached again each time.
+                // This runs on every visit, so the handler is detached before it is attached again.
+                WallpaperEmptyLink.Click -= LockscreenSettingsLinkClicked;
                 WallpaperEmptyLink.Click += LockscreenSettingsLinkClicked;
 
                 WallpaperEmptyRun2.Text = line2;

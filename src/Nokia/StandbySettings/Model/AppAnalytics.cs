@@ -112,8 +112,8 @@ namespace Nokia.StandbySettings.Model {
             if (LogHandle != null) {
                 // A null list throws here once the handle exists; each entry is logged against the
                 // current screen.
-                foreach (string event_ in analyticsEvents) {
-                    LogHandle.LogUserActivity(_currentScreen, event_);
+                foreach (string analyticsEvent in analyticsEvents) {
+                    LogHandle.LogUserActivity(_currentScreen, analyticsEvent);
                 }
             }
         }

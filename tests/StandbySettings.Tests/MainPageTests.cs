@@ -376,11 +376,11 @@ namespace StandbySettings.Tests {
             CustomMultiValueControl nightMode = (CustomMultiValueControl)_page.FindName("NightModeSelector");
             List<string> changes = new List<string>();
 
-            nightMode.GetChanges("{0}_{1}", changes);
+            nightMode.GetChanges(AppAnalytics.NAC_EVENT_FORMAT, changes);
             Picker("NightModeSelector").SelectedIndex = 1;
-            nightMode.GetChanges("{0}_{1}", changes);
+            nightMode.GetChanges(AppAnalytics.NAC_EVENT_FORMAT, changes);
             Picker("NightModeSelector").SelectedIndex = 0;
-            nightMode.GetChanges("{0}_{1}", changes);
+            nightMode.GetChanges(AppAnalytics.NAC_EVENT_FORMAT, changes);
 
             Assert.Equal(new[] { "NightModeSelector_SetTimeRed" }, changes);
         }

@@ -69,7 +69,7 @@ namespace Nokia.StandbySettings.Pages
             this.StartTime.HeaderText = AppResources.NwwpDisplaytouchsettingsStartTimeText;
             // The tag tells NightModeTime_ValueChanged which settings fields to write. It must
             // stay a TimeType, because the handler casts it back to one.
-            this.StartTime.Tag = (object)TimeType.DarkModeStart;
+            this.StartTime.Tag = TimeType.DarkModeStart;
             // Sets the shared picker page title on focus, so the page that opens next shows a
             // title for the picker the user tapped.
             this.StartTime.GotFocus += (object o, RoutedEventArgs e) =>
@@ -84,7 +84,7 @@ namespace Nokia.StandbySettings.Pages
                         
             //End time
             this.EndTime.HeaderText = AppResources.NwwpDisplaytouchsettingsEndTimeText;
-            this.EndTime.Tag = (object)TimeType.DarkModeEnd;
+            this.EndTime.Tag = TimeType.DarkModeEnd;
             this.EndTime.GotFocus += (object o, RoutedEventArgs e) =>
             {
                 TimePickerPage.PageTitle = AppResources.NLGlance30EndTXT;
@@ -105,10 +105,9 @@ namespace Nokia.StandbySettings.Pages
         /// </summary>
         private static Guid PHOTO_PROVIDER_GUID     = new Guid("5B04B775-356B-4AA0-AAF8-6491FFEA5632");
         /// <summary>
-        /// Same value as Guid.Empty. It is compared against the lock screen background provider to
-        /// mean that no provider is set.
+        /// Compared against the lock screen background provider to mean that no provider is set.
         /// </summary>
-        private static Guid EMPTY_PROVIDER_GUID     = new Guid("00000000-0000-0000-0000-000000000000");
+        private static Guid EMPTY_PROVIDER_GUID     = Guid.Empty;
 
         /// <summary>
         /// Not used by the code on this page.
@@ -699,52 +698,52 @@ namespace Nokia.StandbySettings.Pages
                 Logging.LogInfo("MainPage.OnNavigatingFrom(): logging analytics events.");
 
                 List<string> changes = new List<string>();
-                StandbyScreenModeList.GetChanges("{0}_{1}", changes);
-                NightModeSelector.GetChanges("{0}_{1}", changes);
+                StandbyScreenModeList.GetChanges(AppAnalytics.NAC_EVENT_FORMAT, changes);
+                NightModeSelector.GetChanges(AppAnalytics.NAC_EVENT_FORMAT, changes);
 
                 // Photo settings are reported only where the service and that feature exist;
                 // otherwise the controls were never initialized.
                 if (App.StandbyScreenApi != null && App.StandbyScreenApi.IsFeatureSupported(LumiaStandbyScreen.APIFeature.PhotoBackgroundDelayedSetting))
                 {
-                    BackgroundImageConversionOptionsList.GetChanges("{0}_{1}", changes);
+                    BackgroundImageConversionOptionsList.GetChanges(AppAnalytics.NAC_EVENT_FORMAT, changes);
                     if (OptionBackgroundPhoto.IsChecked != _initialBackgroundPhotoMode)
                     {
                         // Each event string is "Name_1" or "Name_0". IsChecked.Value assumes the
                         // toggle was given a value during initialization.
-                        changes.Add(string.Format("{0}_{1}", "BackgroundPhotoMode", OptionBackgroundPhoto.IsChecked.Value ? "1" : "0"));
+                        changes.Add(string.Format(AppAnalytics.NAC_EVENT_FORMAT, "BackgroundPhotoMode", OptionBackgroundPhoto.IsChecked.Value ? "1" : "0"));
                     }
                 }
 
                 if (AlwaysOnCharging.IsChecked != _initialAlwaysOnChargingMode)
                 {
-                    changes.Add(string.Format("{0}_{1}", "AlwaysOnChargingMode", AlwaysOnCharging.IsChecked.Value ? "1" : "0"));
+                    changes.Add(string.Format(AppAnalytics.NAC_EVENT_FORMAT, "AlwaysOnChargingMode", AlwaysOnCharging.IsChecked.Value ? "1" : "0"));
                 }
 
                 if (OptionDate.IsChecked != _initialDateMode)
                 {
-                    changes.Add(string.Format("{0}_{1}", "DateMode", OptionDate.IsChecked.Value ? "1" : "0"));
+                    changes.Add(string.Format(AppAnalytics.NAC_EVENT_FORMAT, "DateMode", OptionDate.IsChecked.Value ? "1" : "0"));
                 }
 
                 if (OptionLockInfoStatus.IsChecked != _initialLockInfoStatusMode)
                 {
-                    changes.Add(string.Format("{0}_{1}", "AppStatusMode", OptionLockInfoStatus.IsChecked.Value ? "1" : "0"));
+                    changes.Add(string.Format(AppAnalytics.NAC_EVENT_FORMAT, "AppStatusMode", OptionLockInfoStatus.IsChecked.Value ? "1" : "0"));
                 }
 
                 if (BottomIndicatorsStatus.IsChecked != _initialBottomIndicatorsMode)
                 {
-                    changes.Add(string.Format("{0}_{1}", "QuickStatusMode", BottomIndicatorsStatus.IsChecked.Value ? "1" : "0"));
+                    changes.Add(string.Format(AppAnalytics.NAC_EVENT_FORMAT, "QuickStatusMode", BottomIndicatorsStatus.IsChecked.Value ? "1" : "0"));
                 }
 
                 if (OptionAppGraphic.IsChecked != _initialAppGraphicMode)
                 {
-                    changes.Add(string.Format("{0}_{1}", "BackgroundAppMode", OptionAppGraphic.IsChecked.Value ? "1" : "0"));
+                    changes.Add(string.Format(AppAnalytics.NAC_EVENT_FORMAT, "BackgroundAppMode", OptionAppGraphic.IsChecked.Value ? "1" : "0"));
                 }
 
                 // The current provider is reported whenever the app graphic is on, changed or not.
                 if (OptionAppGraphic.IsChecked.Value)
                 {
                     Guid appGraphicProvider = App.StandbyScreenApi.GetCurrentAppGraphicProvider();
-                    changes.Add(string.Format("{0}_{1}", "CurrentAppGraphicProvider", appGraphicProvider));
+                    changes.Add(string.Format(AppAnalytics.NAC_EVENT_FORMAT, "CurrentAppGraphicProvider", appGraphicProvider));
                 }
 
                 AppAnalytics analytics = AppAnalytics.Instance;
@@ -781,9 +780,7 @@ namespace Nokia.StandbySettings.Pages
             StandbyScreenModeList.Items.Add(new MultiValueItem("Off", AppResources.NwwpDisplaytouchsettingsStandbyScreenOffText, (int)LumiaStandbyScreen.StandbyScreenMode.Off, ""));
             StandbyScreenModeList.Items.Add(new MultiValueItem("Quick", AppResources.NwwpDisplaytouchsettingsStandbyScreenQuickText, (int)LumiaStandbyScreen.StandbyScreenMode.Quick, AppResources.NLGlanceScreen));
 
-            string footer = AppResources.NwwpDisplaytouchsettingsIntervalFooterTXT;
-
-            StandbyScreenModeList.Items.Add(new MultiValueItem("Timeout", AppResources.NwwpDisplaytouchsettingsStandbyScreenOnText, (int)LumiaStandbyScreen.StandbyScreenMode.Timeout, footer));
+            StandbyScreenModeList.Items.Add(new MultiValueItem("Timeout", AppResources.NwwpDisplaytouchsettingsStandbyScreenOnText, (int)LumiaStandbyScreen.StandbyScreenMode.Timeout, AppResources.NwwpDisplaytouchsettingsIntervalFooterTXT));
             StandbyScreenModeList.Items.Add(new MultiValueItem("AlwaysOn", AppResources.NLGlance30SettingsAlwaysonTXT, (int)LumiaStandbyScreen.StandbyScreenMode.AlwaysOn, AppResources.NwwpDisplaytouchsettingsAlwaysonFooterTXT));
         }
 
@@ -1298,7 +1295,7 @@ namespace Nokia.StandbySettings.Pages
         
         private async void LockscreenSettingsLinkClicked(object sender, RoutedEventArgs e)
         {
-            AppAnalytics.Instance.ReportEvent(string.Format("{0}_{1}", "LockscreenSettingsLinkClicked", ""));
+            AppAnalytics.Instance.ReportEvent(string.Format(AppAnalytics.NAC_EVENT_FORMAT, "LockscreenSettingsLinkClicked", ""));
 
             // Launch Lockscreen settings page.
             await Launcher.LaunchUriAsync(new Uri("ms-settings-lock:"));
@@ -1671,7 +1668,7 @@ namespace Nokia.StandbySettings.Pages
                         if (e.Hour != _standbyScreenSettings.NightModeEndHour ||
                             e.Minute != _standbyScreenSettings.NightModeEndMinute)
                         {
-                            Logging.LogInfo("MainPage.Time_ValueChanged(): night mode end changed. Time:" + e.Hour + ":" + e.Minute);
+                            Logging.LogInfo("MainPage.NightModeTime_ValueChanged(): night mode end changed. Time:" + e.Hour + ":" + e.Minute);
                             
                             _standbyScreenSettings.NightModeEndHour = e.Hour;
                             _standbyScreenSettings.NightModeEndMinute = e.Minute;
